@@ -30,6 +30,7 @@ public class EditorUIManager : MonoBehaviour
         switch (clickedItem.name)
         {
             case "QuitBtn":
+                Application.LoadLevel("Title");
                 break;
             default:
                 break;

@@ -1,0 +1,95 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Lives on the Init object for the whole run: holds the chosen world and level and the
+/// transition flags read by the Game scene, and loads scenes behind a full-screen fade.
+/// </summary>
+public class MainController : MonoBehaviour {
+
+	public static int worldIndex = 1;
+	public static int levelIndex = 1;
+	public static bool ignoreTransition = false;
+	public static bool editorTransition = false;
+	public static bool previewMode = false;
+	/// <summary>
+	/// One colour per world, indexed by world number; world 0 holds the tutorial levels.
+	/// </summary>
+	public static Color[] WorldColors = new Color[] {
+		new Color(120/255f,144/255f,156/255f,1f),
+		new Color(242/255f,107/255f,76/255f,1f),
+		new Color(104/255f,216/255f,195/255f,1f),
+		new Color(232/255f,207/255f,86/255f,1f),
+		new Color(255/255f,153/255f,77/255f,1f),
+		new Color(177/255f,234/255f,104/255f,1f),
+		new Color(196/255f,131/255f,234/255f,1f),
+		new Color(92/255f,168/255f,232/255f,1f),
+		new Color(240/255f,120/255f,170/255f,1f),
+		new Color(94/255f,110/255f,200/255f,1f)
+	};
+
+	public static MainController instance;
+
+	public tk2dSprite Fade;
+
+	void Awake() {
+		instance = this;
+		DontDestroyOnLoad(gameObject);
+	}
+
+	void Start() {
+		StartCoroutine(WaitForSave());
+	}
+
+	/// <summary>
+	/// Moves on to the title once SaveManager has loaded the save and prices. One frame is waited
+	/// first so SaveManager's own Start has run.
+	/// </summary>
+	IEnumerator WaitForSave() {
+		yield return null;
+		while (!SaveManager.ReadyToContinue) {
+			yield return null;
+		}
+		StartLoad("Title");
+	}
+
+	public void StartLoad(string scene, float delay = 0f, float fadeOut = 0.5f, float fadeIn = 0.5f) {
+		StartCoroutine(Load(scene, delay, fadeOut, fadeIn));
+	}
+
+	/// <summary>
+	/// Waits delay, covers the screen with Fade over fadeOut, loads the scene, then uncovers it over
+	/// fadeIn once the new scene is in.
+	/// </summary>
+	IEnumerator Load(string scene, float delay, float fadeOut, float fadeIn) {
+		if (delay > 0f) {
+			yield return new WaitForSeconds(delay);
+		}
+		yield return StartCoroutine(FadeTo(1f, fadeOut));
+
+		Application.LoadLevel(scene);
+		yield return null;
+
+		yield return StartCoroutine(FadeTo(0f, fadeIn));
+	}
+
+	IEnumerator FadeTo(float alpha, float duration) {
+		if (Fade == null) {
+			yield break;
+		}
+		float from = Fade.color.a;
+		float time = 0f;
+		while (time < duration) {
+			time += Time.deltaTime;
+			SetFadeAlpha(Mathf.Lerp(from, alpha, time / duration));
+			yield return null;
+		}
+		SetFadeAlpha(alpha);
+	}
+
+	void SetFadeAlpha(float alpha) {
+		Color c = Fade.color;
+		c.a = alpha;
+		Fade.color = c;
+	}
+}

@@ -1,0 +1,107 @@
+// Stand-in for Unity's engine (UnityEngine): Application, Time, Screen, Input, Debug, SystemInfo, PlayerPrefs, KeyCode, RuntimePlatform, HideInInspector.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        // Loads at the end of the frame: every object not kept by DontDestroyOnLoad goes, then the scene's builder runs.
+        public static void LoadLevel(string name) => Host.pendingLevel = name;
+
+        public static string loadedLevelName { get; internal set; } = "";
+
+        // Always a Linux player build (never the editor).
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+
+        // Set by the start and tests.
+        public static string persistentDataPath { get; set; } =
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityStandIn");
+
+        public static int targetFrameRate { get; set; } = -1;
+
+        // Nothing is rendered: writes a blank 1 x 1 PNG.
+        public static void CaptureScreenshot(string filename)
+        {
+            File.WriteAllBytes(filename, Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGNgYGAAAAAEAAH2FzhVAAAAAElFTkSuQmCC"));
+        }
+    }
+
+    public static class Time
+    {
+        public static float deltaTime { get; internal set; } = 1f / 60f;
+        public static float time { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; internal set; }
+    }
+
+    public static class Screen
+    {
+        public static int width => 1024;
+        public static int height => 768;
+    }
+
+    // Fed by Host: MousePosition, MouseDown/MouseUp and Key hold for one frame.
+    public static class Input
+    {
+        public static Vector3 mousePosition => Host.MousePosition;
+        public static bool GetMouseButtonDown(int button) => Host.MouseDownNow(button);
+        public static bool GetMouseButtonUp(int button) => Host.MouseUpNow(button);
+        public static bool GetKeyDown(KeyCode key) => Host.KeyDownNow(key);
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => Host.Log(message == null ? "Null" : message.ToString());
+        public static void LogWarning(object message) => Log(message);
+        public static void LogError(object message) => Log(message);
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceUniqueIdentifier => "stand-in-device-0001";
+    }
+
+    // Kept in memory only.
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static string GetString(string key, string defaultValue = "") =>
+            values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static void SetString(string key, string value) => values[key] = value ?? "";
+        public static int GetInt(string key, int defaultValue = 0) =>
+            values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static void SetInt(string key, int value) => values[key] = value;
+        public static void DeleteKey(string key) => values.Remove(key);
+        public static void DeleteAll() => values.Clear();
+        public static void Save() { }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        BackQuote = 96,
+        F = 102, G = 103, R = 114, T = 116,
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        WindowsEditor = 7,
+        LinuxPlayer = 13,
+    }
+
+    public sealed class HideInInspector : Attribute { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    // Only here for a using; scenes load through Application.LoadLevel.
+    public static class SceneManager { }
+}

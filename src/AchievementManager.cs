@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Trollpants.CloudOnce;
 
 /// <summary>
@@ -18,17 +17,10 @@ public class AchievementManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Sets SaveManager's CloudBool named id, e.g. "Mobius", to true. An unknown id is logged and
-	/// ignored.
+	/// Sets SaveManager's CloudBool named id, e.g. "Mobius", to true.
 	/// </summary>
 	public void EarnAchievement(string id) {
-		FieldInfo field = typeof(SaveManager).GetField(id, BindingFlags.Public | BindingFlags.Static);
-		if (field == null || field.FieldType != typeof(CloudPrefs.CloudBool)) {
-			print("Unknown achievement: " + id);
-			return;
-		}
-
-		CloudPrefs.CloudBool achievement = (CloudPrefs.CloudBool)field.GetValue(null);
+		CloudPrefs.CloudBool achievement = (CloudPrefs.CloudBool)typeof(SaveManager).GetField(id).GetValue(null);
 		if (!achievement.Value) {
 			achievement.Value = true;
 			print("Achievement earned: " + id);

@@ -51,7 +51,7 @@ public class Blocker : MonoBehaviour {
 	/// A toggle is not a move, so TotalMoves is left alone.
 	/// </summary>
 	void HandleClick(tk2dUIItem clickedItem) {
-		if (LevelManager.instance == null || LevelManager.instance.isMoving)
+		if (LevelManager.instance.isMoving)
 			return;
 
 		if (isEnabled && canLower) {

@@ -53,7 +53,11 @@ public class MainController : MonoBehaviour {
 		StartLoad("Title");
 	}
 
+	/// <summary>
+	/// A newer load replaces one still running, so two fades never fight over Fade.
+	/// </summary>
 	public void StartLoad(string scene, float delay = 0f, float fadeOut = 0.5f, float fadeIn = 0.5f) {
+		StopAllCoroutines();
 		StartCoroutine(Load(scene, delay, fadeOut, fadeIn));
 	}
 
@@ -74,9 +78,6 @@ public class MainController : MonoBehaviour {
 	}
 
 	IEnumerator FadeTo(float alpha, float duration) {
-		if (Fade == null) {
-			yield break;
-		}
 		float from = Fade.color.a;
 		float time = 0f;
 		while (time < duration) {

@@ -138,7 +138,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
     }
 
     public class Rigidbody2D : Component
@@ -161,8 +160,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float shadowStrength = 1f;
-        public Color color = Color.white;
-        public float intensity = 1f;
     }
 
     public class AudioListener : Behaviour

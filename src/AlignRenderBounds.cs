@@ -20,7 +20,7 @@ public class AlignRenderBounds : MonoBehaviour {
             bounds.Encapsulate(childRenderer.bounds);
         }
 
-        centerOffset = bounds.center;
+        centerOffset = bounds.center - transform.position;
 
     }
 	
@@ -33,9 +33,9 @@ public class AlignRenderBounds : MonoBehaviour {
             bounds.Encapsulate(childRenderer.bounds);
         }
 
-        // Render bounds are in world space while the position is local; this lines up only when
-        // the parent has no scale or offset.
-        Vector3 moveValue = centerX - (bounds.center - centerOffset);
+        // Render bounds are in world space, so they are measured from this object's own position;
+        // this lines up with the local position only when the parent has no scale or rotation.
+        Vector3 moveValue = centerX - (bounds.center - transform.position - centerOffset);
         transform.localPosition = new Vector3 (moveValue.x, transform.localPosition.y, transform.localPosition.z);
 	}
 }

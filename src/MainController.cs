@@ -13,16 +13,17 @@ public class MainController : MonoBehaviour {
 	public static bool editorTransition = false;
 	public static bool previewMode = false;
 	/// <summary>
-	/// One colour per world, indexed by world number; world 0 holds the tutorial levels.
+	/// One colour per world, indexed by world number; world 0 holds the tutorial levels, and worlds 1
+	/// to 6 take the game's paint colours.
 	/// </summary>
 	public static Color[] WorldColors = new Color[] {
 		new Color(120/255f,144/255f,156/255f,1f),
-		new Color(242/255f,107/255f,76/255f,1f),
-		new Color(104/255f,216/255f,195/255f,1f),
-		new Color(232/255f,207/255f,86/255f,1f),
-		new Color(255/255f,153/255f,77/255f,1f),
-		new Color(177/255f,234/255f,104/255f,1f),
-		new Color(196/255f,131/255f,234/255f,1f),
+		LevelManager.GameColors[1],
+		LevelManager.GameColors[2],
+		LevelManager.GameColors[3],
+		LevelManager.GameColors[4],
+		LevelManager.GameColors[5],
+		LevelManager.GameColors[6],
 		new Color(92/255f,168/255f,232/255f,1f),
 		new Color(240/255f,120/255f,170/255f,1f),
 		new Color(94/255f,110/255f,200/255f,1f)

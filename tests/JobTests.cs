@@ -401,7 +401,7 @@ public class JobTests : JobBase {
 			Assert.Equal(z2, m2.localRotation.eulerAngles.z, 1);
 		}
 
-		// Keeps its children's render bounds centred: a child moving 2 right shifts it 1 left.
+		// Keeps its children's render bounds centred: a child moving 2 right shifts it 1 left, and it stays there.
 		GameObject row = new GameObject("Row");
 		Scenes.Make("L", row.transform, -2).AddComponent<Renderer>();
 		Transform r = Scenes.Make("R", row.transform, 2).transform;
@@ -410,6 +410,8 @@ public class JobTests : JobBase {
 		Game.Wait(0.05f);
 		Assert.Equal(0f, row.transform.localPosition.x, 3);
 		r.localPosition = new Vector3(4, 0, 0);
+		Host.Frame();
+		Assert.Equal(-1f, row.transform.localPosition.x, 3);
 		Host.Frame();
 		Assert.Equal(-1f, row.transform.localPosition.x, 3);
 	}

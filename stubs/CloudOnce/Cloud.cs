@@ -28,7 +28,7 @@ namespace Trollpants.CloudOnce {
         /// persistentDataPath/cloud.json holds for it (if the file exists), as at an app launch;
         /// then OnCloudLoadComplete(true) is raised.
         /// </summary>
-        public void Initialize(bool cloudSave = true) {
+        public void Initialize(bool cloudSave) {
             Loaded = new Dictionary<string, JsonElement>();
             if (File.Exists(FilePath)) {
                 try {

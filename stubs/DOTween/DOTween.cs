@@ -54,7 +54,7 @@ namespace DG.Tweening
         internal void Goto(float time)
         {
             if (!Active) return;
-            if (TargetGone) { Kill(false); return; }
+            if (TargetGone) { Kill(); return; }
             if (time < delay) return;
             if (!StartOnce()) return;
             float t = time - delay;
@@ -69,14 +69,13 @@ namespace DG.Tweening
         internal void Complete()
         {
             if (!Active) return;
-            if (TargetGone) { Kill(false); return; }
+            if (TargetGone) { Kill(); return; }
             if (StartOnce()) Finish();
         }
 
-        internal virtual void Kill(bool complete)
+        internal virtual void Kill()
         {
             if (killed) return;
-            if (complete) Complete();
             killed = true;
         }
 
@@ -159,10 +158,10 @@ namespace DG.Tweening
             foreach (Tween t in children.ToArray()) t.Complete();
         }
 
-        internal override void Kill(bool complete)
+        internal override void Kill()
         {
             if (killed) return;
-            base.Kill(complete);
+            base.Kill();
             foreach (Tween t in children) t.killed = true;
         }
     }
@@ -182,11 +181,6 @@ namespace DG.Tweening
             return new TweenerCore<Vector2>(null, getter, setter, endValue, duration, ValueMath.Lerp, ValueMath.Add);
         }
 
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-        {
-            return new TweenerCore<Vector3>(null, getter, setter, endValue, duration, ValueMath.Lerp, ValueMath.Add);
-        }
-
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
         {
             return new TweenerCore<Color>(null, getter, setter, endValue, duration, ValueMath.Lerp, ValueMath.Add);
@@ -199,22 +193,18 @@ namespace DG.Tweening
 
         /// <summary>
         /// Kills every running tween whose target is `target` (shortcuts set it; DOTween.To has
-        /// none); with complete, each first jumps to its end and fires OnComplete. Tweens nested in
-        /// a sequence are left to it. Returns how many were killed.
+        /// none). Tweens nested in a sequence are left to it. The scripts pass only complete = false.
         /// </summary>
-        public static int Kill(object target, bool complete = false)
+        public static void Kill(object target, bool complete = false)
         {
-            if (target == null) return 0;
-            int count = 0;
+            if (target == null) return;
             foreach (Tween t in tweens.ToArray())
             {
                 if (t.owner == null && !t.killed && ReferenceEquals(t.target, target))
                 {
-                    t.Kill(complete);
-                    count++;
+                    t.Kill();
                 }
             }
-            return count;
         }
 
         internal static void Register(Tween t)
@@ -239,7 +229,7 @@ namespace DG.Tweening
                 try { t.Goto(t.elapsed); }
                 catch (Exception e)
                 {
-                    t.Kill(false);
+                    t.Kill();
                     Debug.Log("DOTween: tween killed after an exception: " + e);
                 }
             }

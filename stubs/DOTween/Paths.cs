@@ -11,10 +11,10 @@ namespace DG.Tweening.Plugins.Options
         public PathType pathType;
         public int resolution;   // samples per segment for measuring the length
 
-        public PathOptions(PathType pathType, int resolution = 10)
+        public PathOptions(PathType pathType)
         {
             this.pathType = pathType;
-            this.resolution = resolution;
+            resolution = 10;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Turns the local rotation to Euler(endValue) the shortest way.</summary>
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             return new TweenerCore<Quaternion>(target, () => target.localRotation, q => target.localRotation = q,
                 Quaternion.Euler(endValue), duration, ValueMath.Slerp, ValueMath.Add);
@@ -53,15 +53,15 @@ namespace DG.Tweening
 
         /// <summary>Moves the world position along a curve from where the transform is when the
         /// tween starts through each point of `path`, at an even speed.</summary>
-        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear)
+        public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType)
         {
             return new PathTweener(target, path, duration, new PathOptions(pathType));
         }
 
         /// <summary>Kills the tweens whose target is this component (see DOTween.Kill).</summary>
-        public static int DOKill(this Component target, bool complete = false)
+        public static void DOKill(this Component target)
         {
-            return DOTween.Kill(target, complete);
+            DOTween.Kill(target);
         }
 
         public static Tweener DOColor(this Material target, Color endValue, float duration)

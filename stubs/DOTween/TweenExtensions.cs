@@ -17,7 +17,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Plays `loops` times (-1: endless); Yoyo plays every other loop backwards.</summary>
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             if (t == null) return t;
             t.loops = loops < 0 ? -1 : (loops == 0 ? 1 : loops);
@@ -26,9 +26,9 @@ namespace DG.Tweening
         }
 
         /// <summary>The end value becomes an offset added to the start value.</summary>
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
+        public static T SetRelative<T>(this T t) where T : Tween
         {
-            if (t != null) t.relative = isRelative;
+            if (t != null) t.relative = true;
             return t;
         }
 
@@ -65,11 +65,10 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>Stops the tween for good (null and dead tweens are ignored); with complete it first
-        /// jumps to its end and fires OnComplete.</summary>
-        public static void Kill(this Tween t, bool complete = false)
+        /// <summary>Stops the tween for good (null and dead tweens are ignored).</summary>
+        public static void Kill(this Tween t)
         {
-            if (t != null) t.Kill(complete);
+            if (t != null) t.Kill();
         }
 
         /// <summary>True from creation (its delay included) until it completes or is killed; false for null.</summary>

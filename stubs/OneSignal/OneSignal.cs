@@ -6,11 +6,8 @@ public class OneSignal {
 
     static NotificationReceived handler;
 
-    public static string AppId { get; private set; }
-
     /// <summary>Registers the app; notifications delivered from now on go to the handler.</summary>
     public static void Init(string appId, string googleProjectNumber, NotificationReceived notificationHandler) {
-        AppId = appId;
         handler = notificationHandler;
     }
 

@@ -51,14 +51,6 @@ namespace SimpleJSON {
             get { return new JSONNode(); }
         }
 
-        public virtual JSONNode this[int index] {
-            get { return new JSONNode(); }
-        }
-
-        public virtual int Count {
-            get { return 0; }
-        }
-
         /// <summary>The text of a leaf; "" for an object or array.</summary>
         public virtual string Value {
             get { return value; }
@@ -80,10 +72,6 @@ namespace SimpleJSON {
         public static implicit operator string(JSONNode node) {
             return node == null ? null : node.Value;
         }
-
-        public override string ToString() {
-            return Value;
-        }
     }
 
     public class JSONArray : JSONNode, IEnumerable<JSONNode> {
@@ -91,11 +79,11 @@ namespace SimpleJSON {
 
         public void Add(JSONNode item) { items.Add(item); }
 
-        public override JSONNode this[int index] {
+        public JSONNode this[int index] {
             get { return index >= 0 && index < items.Count ? items[index] : new JSONNode(); }
         }
 
-        public override int Count {
+        public int Count {
             get { return items.Count; }
         }
 
@@ -108,12 +96,10 @@ namespace SimpleJSON {
     }
 
     public class JSONObject : JSONNode {
-        readonly List<string> keys = new List<string>();
         readonly Dictionary<string, JSONNode> members = new Dictionary<string, JSONNode>();
 
-        /// <summary>Adds a member; a repeated key replaces the earlier value in place.</summary>
+        /// <summary>Adds a member; a repeated key replaces the earlier value.</summary>
         public void Add(string key, JSONNode item) {
-            if (!members.ContainsKey(key)) keys.Add(key);
             members[key] = item;
         }
 
@@ -122,15 +108,6 @@ namespace SimpleJSON {
                 JSONNode node;
                 return members.TryGetValue(key, out node) ? node : new JSONNode();
             }
-        }
-
-        /// <summary>The member at that position, in document order.</summary>
-        public override JSONNode this[int index] {
-            get { return index >= 0 && index < keys.Count ? members[keys[index]] : new JSONNode(); }
-        }
-
-        public override int Count {
-            get { return keys.Count; }
         }
 
         public override string Value {

@@ -13,10 +13,8 @@ namespace UnityEngine
 
         public override string name
         {
-            get => gameObject is null ? base.name : gameObject.name;
-            set { if (gameObject is null) base.name = value; else gameObject.name = value; }
+            get => gameObject.name;
         }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -32,15 +30,7 @@ namespace UnityEngine
         public bool enabled
         {
             get => _enabled;
-            set
-            {
-                if (_enabled == value) return;
-                _enabled = value;
-                Host.SyncComponent(this);
-            }
         }
-
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
 
         internal void SetEnabledSilently(bool value) => _enabled = value;
     }

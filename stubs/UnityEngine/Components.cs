@@ -8,24 +8,17 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        public Texture mainTexture;
-        readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
 
         public Material() { name = "Default-Material"; }
         public Material(Material source)
         {
             name = source.name;
             color = source.color;
-            mainTexture = source.mainTexture;
-            foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
         }
 
         public void SetTexture(int nameID, Texture texture)
         {
-            textures[nameID] = texture;
-            if (nameID == 0) mainTexture = texture;
         }
-        public Texture GetTexture(int nameID) => textures.TryGetValue(nameID, out var t) ? t : null;
     }
 
     public class Renderer : Component
@@ -37,7 +30,6 @@ namespace UnityEngine
         public Material material
         {
             get => _material ??= new Material();
-            set => _material = value;
         }
 
         public bool isVisible => enabled && gameObject.activeInHierarchy;
@@ -99,9 +91,7 @@ namespace UnityEngine
         public Vector2[] uv
         {
             get => (Vector2[])_uv.Clone();
-            set => _uv = value == null ? new Vector2[0] : (Vector2[])value.Clone();
         }
-        public int vertexCount => _vertices.Length;
 
         public void RecalculateNormals() { }
     }
@@ -114,7 +104,6 @@ namespace UnityEngine
         public Mesh mesh
         {
             get => _mesh ??= new Mesh();
-            set => _mesh = value;
         }
 
         internal override void OnInstantiated(Component original)
@@ -135,10 +124,7 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour { }
 
-    public class Rigidbody : Component
-    {
-        public bool isKinematic;
-    }
+    public class Rigidbody : Component { }
 
     public class Rigidbody2D : Component
     {
@@ -153,7 +139,6 @@ namespace UnityEngine
         float startTime;
 
         public void Play() { playing = true; startTime = Time.time; }
-        public void Stop() { playing = false; }
         public bool isPlaying => playing && Time.time - startTime < duration;
     }
 
@@ -196,7 +181,6 @@ namespace UnityEngine
             playEnd = Time.time + delay + ClipLength(clip);
         }
 
-        public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
         public void PlayOneShot(AudioClip oneShot, float volumeScale)
         {
             if (oneShot == null) return;
@@ -227,7 +211,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in Host.Objects)
                 {
-                    if (go == null || !go.activeInHierarchy || go.tag != "MainCamera") continue;
+                    if (!go.activeInHierarchy || go.tag != "MainCamera") continue;
                     Camera c = go.GetComponent<Camera>();
                     if (c != null && c.enabled) return c;
                 }
@@ -260,18 +244,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
-        public Transform transform => collider == null ? null : collider.transform;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public float distance;
-        public Transform transform => collider == null ? null : collider.transform;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics
@@ -284,11 +262,11 @@ namespace UnityEngine
             var hits = new List<RaycastHit>();
             foreach (GameObject go in Host.Objects)
             {
-                if (go == null || !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 Collider c = go.GetComponent<Collider>();
                 if (c == null || !c.enabled) continue;
                 if (c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+                    hits.Add(new RaycastHit { collider = c, distance = d });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
@@ -302,18 +280,13 @@ namespace UnityEngine
     }
 
     // No network: file:// addresses are read from disk at once, any other gives an error.
-    public class WWW : IDisposable
+    public class WWW
     {
-        public string url { get; }
         public string text { get; } = "";
-        public byte[] bytes { get; } = new byte[0];
         public string error { get; }
-        public bool isDone => true;
-        public float progress => 1f;
 
         public WWW(string url)
         {
-            this.url = url;
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 string path = url.Substring("file://".Length);
@@ -322,8 +295,7 @@ namespace UnityEngine
                 path = Uri.UnescapeDataString(path);
                 try
                 {
-                    bytes = File.ReadAllBytes(path);
-                    text = System.Text.Encoding.UTF8.GetString(bytes);
+                    text = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(path));
                 }
                 catch (Exception e)
                 {
@@ -335,7 +307,5 @@ namespace UnityEngine
                 error = "no network";
             }
         }
-
-        public void Dispose() { }
     }
 }

@@ -33,7 +33,7 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; } = 1f / 60f;
         public static float time { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
+        public static float timeScale { get; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
@@ -55,8 +55,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Host.Log(message == null ? "Null" : message.ToString());
-        public static void LogWarning(object message) => Log(message);
-        public static void LogError(object message) => Log(message);
     }
 
     public static class SystemInfo
@@ -70,20 +68,18 @@ namespace UnityEngine
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static string GetString(string key, string defaultValue = "") =>
-            values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static string GetString(string key) =>
+            values.TryGetValue(key, out object v) && v is string s ? s : "";
         public static void SetString(string key, string value) => values[key] = value ?? "";
-        public static int GetInt(string key, int defaultValue = 0) =>
-            values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static int GetInt(string key) =>
+            values.TryGetValue(key, out object v) && v is int i ? i : 0;
         public static void SetInt(string key, int value) => values[key] = value;
         public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-        public static void Save() { }
     }
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         BackQuote = 96,

@@ -6,11 +6,7 @@ namespace UnityEngine
         public static Color contentColor { get; set; } = Color.white;
     }
 
-    public sealed class GUILayoutOption
-    {
-        internal readonly float width;
-        internal GUILayoutOption(float width) { this.width = width; }
-    }
+    public sealed class GUILayoutOption { }
 
     public static class GUILayout
     {
@@ -29,6 +25,6 @@ namespace UnityEngine
         // What Host.Type gave this field (numbered in call order within the frame), once; else text.
         public static string TextField(string text, params GUILayoutOption[] options) => Host.GuiTextField(text);
 
-        public static GUILayoutOption Width(float width) => new GUILayoutOption(width);
+        public static GUILayoutOption Width(float width) => new GUILayoutOption();
     }
 }

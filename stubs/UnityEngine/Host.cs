@@ -70,9 +70,6 @@ namespace UnityEngine
             }
             coroutines.RemoveAll(co => co.done);
 
-            foreach (Component c in comps)
-                if (c.started && Runs(c)) Call(c, "LateUpdate");
-
             guiLabels = new List<string>(); guiButtons = new List<string>(); guiFields = new List<string>();
             guiFieldIndex = 0;
             foreach (Component c in comps)
@@ -95,22 +92,6 @@ namespace UnityEngine
         {
             int n = (int)Math.Round(seconds * 60.0);
             for (int i = 0; i < n; i++) Frame();
-        }
-
-        // Not in the contract, for tests: forgets every object (kept ones too), coroutine, pending load,
-        // input, GUI record, log line and PlayerPrefs, and sets time back to 0. Scenes stay registered.
-        public static void Reset()
-        {
-            DestroyTree(objects.FindAll(g => !g.destroyed && g.transform.parentT is null).ToArray());
-            objects.Clear(); coroutines.Clear(); pendingDestroy.Clear(); pendingWake.Clear();
-            pendingLevel = null; building = false;
-            nextDown.Clear(); nextUp.Clear(); nextKeys.Clear(); downNow.Clear(); upNow.Clear(); keysNow.Clear();
-            pressedButtons.Clear(); typedFields.Clear();
-            GuiLabels = new List<string>(); GuiButtons = new List<string>(); GuiFields = new List<string>();
-            LogLines.Clear();
-            PlayerPrefs.DeleteAll();
-            timeD = 0; Time.time = 0; Time.frameCount = 0; Time.timeScale = 1f; Time.deltaTime = 1f / 60f;
-            Application.loadedLevelName = "";
         }
 
         // ===================== internals used by the engine stand-in =====================
@@ -184,8 +165,7 @@ namespace UnityEngine
             if (m == null) return;
             try
             {
-                object result = m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
-                if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine);
+                m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
             }
             catch (Exception e)
             {
@@ -209,13 +189,6 @@ namespace UnityEngine
             if (g.destroyed) return;
             foreach (Component c in g.components.ToArray()) SyncComponentNow(c);
             foreach (Transform child in g.transform.children.ToArray()) SyncTree(child.gameObject);
-        }
-
-        internal static void SyncComponent(Component c)
-        {
-            if (c.gameObject is null) return;
-            if (building) { pendingWake.Add(c.gameObject); return; }
-            SyncComponentNow(c);
         }
 
         static void SyncComponentNow(Component c)
@@ -264,22 +237,19 @@ namespace UnityEngine
                 DestroyTree(g);
                 g.transform.AttachRaw(null);
             }
-            else if (o is Transform) { }
             else if (o is Component c)
             {
                 Retire(c);
                 c.gameObject.components.Remove(c);
             }
-            else o.destroyed = true;
         }
 
-        // The whole trees: every OnDisable first (other components still there), then OnDestroy, then gone.
+        // The whole trees: every OnDisable first (other components still there), then gone.
         static void DestroyTree(params GameObject[] roots)
         {
             var tree = new List<GameObject>();
             foreach (GameObject g in roots) Gather(g, tree);
             foreach (GameObject o in tree) foreach (Component c in o.components.ToArray()) Disable(c);
-            foreach (GameObject o in tree) foreach (Component c in o.components.ToArray()) if (c.awoken && !c.destroyed) Call(c, "OnDestroy");
             foreach (GameObject o in tree)
             {
                 foreach (Component c in o.components) c.destroyed = true;
@@ -301,12 +271,11 @@ namespace UnityEngine
             if (c.onEnabled) { c.onEnabled = false; Call(c, "OnDisable"); }
         }
 
-        // One component: OnDisable if enabled, OnDestroy if awake, coroutines stopped, then gone.
+        // One component: OnDisable if enabled, coroutines stopped, then gone.
         static void Retire(Component c)
         {
             if (c.destroyed) return;
             Disable(c);
-            if (c.awoken) Call(c, "OnDestroy");
             c.destroyed = true;
         }
 

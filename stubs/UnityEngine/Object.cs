@@ -47,27 +47,18 @@ namespace UnityEngine
             go.transform.root.gameObject.keep = true;
         }
 
-        public static Object Instantiate(Object original) => Clone(original);
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
         static Object Clone(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return CloneTree(go, out _);
-            if (original is Component c)
-            {
-                CloneTree(c.gameObject, out var map);
-                return map[c];
-            }
-            var copy = (Object)original.MemberwiseClone();
-            copy.name = original.name + "(Clone)";
-            return copy;
+            return CloneTree((GameObject)original);
         }
 
         // Deep copy of a GameObject and its children; references inside the tree point at the copies.
-        static GameObject CloneTree(GameObject original, out Dictionary<Object, Object> map)
+        static GameObject CloneTree(GameObject original)
         {
-            map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component from, Component to)>();
             GameObject root = CopyObject(original, null, map, pairs);
             root.name = original.name + "(Clone)";

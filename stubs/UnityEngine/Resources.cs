@@ -57,20 +57,20 @@ namespace UnityEngine
             return files;
         }
 
-        // .txt/.json/.xml/.csv/.bytes: TextAsset; .wav: AudioClip; .png/.jpg: Texture; anything else is not an asset.
+        // .txt/.json: TextAsset; .wav: AudioClip; .png: Texture; anything else is not an asset.
         static Object Asset(string file)
         {
             if (cache.TryGetValue(file, out Object cached)) return cached;
             Object asset;
             switch (Path.GetExtension(file).ToLowerInvariant())
             {
-                case ".txt": case ".json": case ".xml": case ".csv": case ".bytes":
+                case ".txt": case ".json":
                     asset = new TextAsset(File.ReadAllText(file));
                     break;
                 case ".wav":
                     asset = new AudioClip { length = AudioClip.WavLength(File.ReadAllBytes(file)) };
                     break;
-                case ".png": case ".jpg": case ".jpeg":
+                case ".png":
                     asset = new Texture();
                     break;
                 default:
@@ -86,15 +86,9 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text ?? ""; }
         public string text { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
-        public override string ToString() => text;
     }
 
-    public class Texture : Object
-    {
-        public int width => 1;
-        public int height => 1;
-    }
+    public class Texture : Object { }
 
     public class AudioClip : Object
     {

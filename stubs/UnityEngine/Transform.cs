@@ -18,10 +18,10 @@ namespace UnityEngine
         public Transform parent
         {
             get => parentT;
-            set => SetParent(value, true);
+            set => SetParent(value);
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays = true)
+        public void SetParent(Transform newParent)
         {
             if (ReferenceEquals(newParent, parentT)) return;
             for (Transform p = newParent; !(p is null); p = p.parentT)
@@ -30,13 +30,10 @@ namespace UnityEngine
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
             AttachRaw(newParent);
-            if (worldPositionStays)
-            {
-                position = wp;
-                rotation = wr;
-                Vector3 ps = newParent is null ? Vector3.one : newParent.lossyScale;
-                localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
-            }
+            position = wp;
+            rotation = wr;
+            Vector3 ps = newParent is null ? Vector3.one : newParent.lossyScale;
+            localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             if (wasActive != gameObject.activeInHierarchy) Host.Sync(gameObject);
         }
 
@@ -73,18 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 s = localScale;
@@ -102,9 +87,6 @@ namespace UnityEngine
 
         // Rotates by euler angles (degrees) about the object's own axes.
         public void Rotate(Vector3 eulers) => localRotation = Mul(localRotation, Quaternion.Euler(eulers));
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         // The child at "a/b" (names, first match at each step), inactive ones too; null if missing.
         public Transform Find(string path)

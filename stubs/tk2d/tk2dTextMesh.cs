@@ -8,11 +8,8 @@ public class tk2dTextMesh : MonoBehaviour {
     /// <summary>Fixed advance of every character and height of a line, at scale 1.</summary>
     public float charWidth = 20f;
     public float lineHeight = 40f;
-    /// <summary>The text as of the last Commit, i.e. what is shown.</summary>
-    public string committedText = string.Empty;
 
     public void Commit() {
-        committedText = text;
     }
 
     /// <summary>

@@ -8,9 +8,6 @@ public class tk2dUIItem : MonoBehaviour {
     public event Action<tk2dUIItem> OnClickUIItem;
     public event Action<tk2dUIItem> OnReleaseUIItem;
 
-    /// <summary>True between Press and Release.</summary>
-    public bool IsPressed { get; private set; }
-
     static bool InputBlocked {
         get { return tk2dUIManager.Instance != null && !tk2dUIManager.Instance.InputEnabled; }
     }
@@ -18,14 +15,12 @@ public class tk2dUIItem : MonoBehaviour {
     // Host side (the start and tests): a touch going down on this item.
     public void Press() {
         if (InputBlocked) return;
-        IsPressed = true;
         if (OnDownUIItem != null) OnDownUIItem(this);
     }
 
     // Host side: the touch lifting, over the item (Up, Click, Release) or off it (Up, Release).
-    public void Release(bool over = true) {
+    public void Release(bool over) {
         if (InputBlocked) return;
-        IsPressed = false;
         if (OnUpUIItem != null) OnUpUIItem(this);
         if (over && OnClickUIItem != null) OnClickUIItem(this);
         if (OnReleaseUIItem != null) OnReleaseUIItem(this);

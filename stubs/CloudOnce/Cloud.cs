@@ -16,7 +16,7 @@ namespace Trollpants.CloudOnce {
 
         public readonly CloudStorage Storage = new CloudStorage();
 
-        /// <summary>The entries of the last loaded file, by key (also for values made later).</summary>
+        /// <summary>The entries of the last loaded file, by key.</summary>
         internal Dictionary<string, JsonElement> Loaded = new Dictionary<string, JsonElement>();
 
         internal static string FilePath {

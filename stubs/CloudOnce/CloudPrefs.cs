@@ -7,7 +7,7 @@ namespace Trollpants.CloudOnce {
         /// <summary>Every value made so far, by key; Cloud.Provider loads into and saves from these.</summary>
         internal static readonly Dictionary<string, CloudPref> All = new Dictionary<string, CloudPref>();
 
-        /// <summary>A value under a key, with a default that Reset restores.</summary>
+        /// <summary>A value under a key, as Cloud.Provider loads and saves it.</summary>
         public abstract class CloudPref {
             public string Key { get; private set; }
 
@@ -20,69 +20,46 @@ namespace Trollpants.CloudOnce {
             /// <summary>Takes the value from a loaded JSON element; one of another kind is ignored.</summary>
             internal abstract void Load(JsonElement e);
             internal abstract object Boxed { get; }
-
-            protected void LoadSaved() {
-                JsonElement e;
-                if (Cloud.Provider.Loaded.TryGetValue(Key, out e)) Load(e);
-            }
         }
 
-        public class CloudBool : CloudPref {
-            readonly bool defaultValue;
-            public bool Value { get; set; }
+        /// <summary>A value of type T with a default that Reset restores.</summary>
+        public abstract class CloudPref<T> : CloudPref {
+            readonly T defaultValue;
+            public T Value { get; set; }
 
-            public CloudBool(string key, bool defaultValue) : base(key) {
+            protected CloudPref(string key, T defaultValue) : base(key) {
                 this.defaultValue = defaultValue;
                 Value = defaultValue;
-                LoadSaved();
             }
 
             public override void Reset() { Value = defaultValue; }
-
-            internal override void Load(JsonElement e) {
-                if (e.ValueKind == JsonValueKind.True || e.ValueKind == JsonValueKind.False) Value = e.GetBoolean();
-            }
 
             internal override object Boxed { get { return Value; } }
         }
 
-        public class CloudInt : CloudPref {
-            readonly int defaultValue;
-            public int Value { get; set; }
+        public class CloudBool : CloudPref<bool> {
+            public CloudBool(string key, bool defaultValue) : base(key, defaultValue) { }
 
-            public CloudInt(string key, int defaultValue) : base(key) {
-                this.defaultValue = defaultValue;
-                Value = defaultValue;
-                LoadSaved();
+            internal override void Load(JsonElement e) {
+                if (e.ValueKind == JsonValueKind.True || e.ValueKind == JsonValueKind.False) Value = e.GetBoolean();
             }
+        }
 
-            public override void Reset() { Value = defaultValue; }
+        public class CloudInt : CloudPref<int> {
+            public CloudInt(string key, int defaultValue) : base(key, defaultValue) { }
 
             internal override void Load(JsonElement e) {
                 int v;
                 if (e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out v)) Value = v;
             }
-
-            internal override object Boxed { get { return Value; } }
         }
 
-        public class CloudString : CloudPref {
-            readonly string defaultValue;
-            public string Value { get; set; }
-
-            public CloudString(string key, string defaultValue) : base(key) {
-                this.defaultValue = defaultValue;
-                Value = defaultValue;
-                LoadSaved();
-            }
-
-            public override void Reset() { Value = defaultValue; }
+        public class CloudString : CloudPref<string> {
+            public CloudString(string key, string defaultValue) : base(key, defaultValue) { }
 
             internal override void Load(JsonElement e) {
                 if (e.ValueKind == JsonValueKind.String) Value = e.GetString();
             }
-
-            internal override object Boxed { get { return Value; } }
         }
     }
 }

@@ -275,8 +275,20 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        // The game has no 2D colliders: nothing is ever hit.
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => default;
+        // A zero-direction ray: the first enabled Collider2D on an active object whose unit box holds the point in x and y.
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            foreach (GameObject go in Host.Objects)
+            {
+                if (!go.activeInHierarchy) continue;
+                Collider2D c = go.GetComponent<Collider2D>();
+                if (c == null || !c.enabled) continue;
+                Bounds b = Renderer.UnitBox(go.transform);
+                if (origin.x >= b.min.x && origin.x <= b.max.x && origin.y >= b.min.y && origin.y <= b.max.y)
+                    return new RaycastHit2D { collider = c };
+            }
+            return default;
+        }
     }
 
     // No network: file:// addresses are read from disk at once, any other gives an error.

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -63,19 +64,41 @@ namespace UnityEngine
     }
 
     // Kept in memory only.
+    // Kept between runs, as on a player build: <persistentDataPath>/prefs.json, read on first use, written on each change.
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static Dictionary<string, object> values;
 
-        public static bool HasKey(string key) => values.ContainsKey(key);
+        static string FilePath => Path.Combine(Application.persistentDataPath, "prefs.json");
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values != null) return values;
+                values = new Dictionary<string, object>();
+                if (File.Exists(FilePath))
+                    foreach (var e in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath)))
+                        values[e.Key] = e.Value.ValueKind == JsonValueKind.Number ? e.Value.GetInt32() : (object)e.Value.GetString();
+                return values;
+            }
+        }
+
+        static void Save()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+        }
+
+        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static string GetString(string key) =>
-            values.TryGetValue(key, out object v) && v is string s ? s : "";
-        public static void SetString(string key, string value) => values[key] = value ?? "";
+            Values.TryGetValue(key, out object v) && v is string s ? s : "";
+        public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static int GetInt(string key) =>
-            values.TryGetValue(key, out object v) && v is int i ? i : 0;
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void DeleteKey(string key) => values.Remove(key);
-        public static void DeleteAll() => values.Clear();
+            Values.TryGetValue(key, out object v) && v is int i ? i : 0;
+        public static void SetInt(string key, int value) { Values[key] = value; Save(); }
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public enum KeyCode

@@ -63,7 +63,6 @@ namespace UnityEngine
         public static string deviceUniqueIdentifier => "stand-in-device-0001";
     }
 
-    // Kept in memory only.
     // Kept between runs, as on a player build: <persistentDataPath>/prefs.json, read on first use, written on each change.
     public static class PlayerPrefs
     {

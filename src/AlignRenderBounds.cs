@@ -12,10 +12,11 @@ public class AlignRenderBounds : MonoBehaviour {
     // Use this for initialization
     void Start () {
         centerX = transform.localPosition;
-        // A default Bounds holds the origin, so the box always includes it as well as the child
-        // renderers.
-        Bounds bounds = new Bounds();
-        foreach (Renderer childRenderer in gameObject.transform.GetComponentsInChildren<Renderer>(true))
+        // The box starts from the first renderer's bounds, so it holds the child renderers alone
+        // and not the world origin too.
+        Renderer[] renderers = gameObject.transform.GetComponentsInChildren<Renderer>(true);
+        Bounds bounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
+        foreach (Renderer childRenderer in renderers)
         {
             bounds.Encapsulate(childRenderer.bounds);
         }
@@ -27,8 +28,9 @@ public class AlignRenderBounds : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        Bounds bounds = new Bounds();
-        foreach (Renderer childRenderer in gameObject.transform.GetComponentsInChildren<Renderer>(true))
+        Renderer[] renderers = gameObject.transform.GetComponentsInChildren<Renderer>(true);
+        Bounds bounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
+        foreach (Renderer childRenderer in renderers)
         {
             bounds.Encapsulate(childRenderer.bounds);
         }

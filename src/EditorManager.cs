@@ -115,8 +115,12 @@ public class EditorManager : MonoBehaviour
 			// In screenshot mode the editor is re-entered after each capture in the Game scene;
 			// the first entry is the level just shot, so it is dropped before the next one is
 			// picked.
-			ScreenshotFiles.RemoveAt (0);
-			if (ScreenshotFiles.Count > 0) {
+			// The list is static only, so after a restart or a run that found no levels it may be
+			// missing or empty; the mode then ends here.
+			if (ScreenshotFiles != null && ScreenshotFiles.Count > 0) {
+				ScreenshotFiles.RemoveAt (0);
+			}
+			if (ScreenshotFiles != null && ScreenshotFiles.Count > 0) {
 				NextScreenshot ();
 			} else {
 				// Kill Screenshot Mode.
@@ -177,16 +181,20 @@ public class EditorManager : MonoBehaviour
 				DirectoryInfo info = new DirectoryInfo (Application.persistentDataPath + "/World" + w);
 				// Files are sorted by the number after the second 'l' in the name without
 				// extension, so "level10" comes after "level9" rather than after "level1".
-				// Splitting "level10" on 'l' gives "", "eve", "10". A name without two 'l's or a
-				// number there throws.
-				foreach(FileInfo f in info.GetFiles ("*.txt").OrderBy (f => int.Parse (f.Name.Split ("."[0])[0].Split ("l"[0])[2]))) {
+				// Splitting "level10" on 'l' gives "", "eve", "10". A name without two 'l's throws;
+				// one without a number there sorts first.
+				foreach(FileInfo f in info.GetFiles ("*.txt").OrderBy (f => int.TryParse (f.Name.Split ("."[0])[0].Split ("l"[0])[2], out int n) ? n : 0)) {
 					ScreenshotFiles.Add (f);
 				}
 			}
 		}
 
-		// Start Screenshot Mode and retrieve first.
-		NextScreenshot ();
+		// Start Screenshot Mode and retrieve first; with no level files there is nothing to shoot.
+		if (ScreenshotFiles.Count > 0) {
+			NextScreenshot ();
+		} else {
+			PlayerPrefsX.SetBool ("Editor-Screenshots", false);
+		}
 	}
 
 	/// <summary>
@@ -502,9 +510,9 @@ public class EditorManager : MonoBehaviour
 					GUI.contentColor = Color.black;
 					GUILayout.Label ("World " + w);
 					GUI.contentColor = Color.white;
-					// Same numeric ordering as in ScreenshotAllLevels; a file not named like
-					// "levelN.txt" throws here every frame the list is open.
-					foreach(FileInfo f in info.GetFiles ("*.txt").OrderBy (f => int.Parse (f.Name.Split ("."[0])[0].Split ("l"[0])[2]))) {
+					// Same numeric ordering as in ScreenshotAllLevels; a level name that is not a
+					// number sorts first.
+					foreach(FileInfo f in info.GetFiles ("*.txt").OrderBy (f => int.TryParse (f.Name.Split ("."[0])[0].Split ("l"[0])[2], out int n) ? n : 0)) {
 						GUILayout.BeginHorizontal ();
 						if (GUILayout.Button (f.Name)) {
 							string s = f.Name.Split ("."[0])[0];
@@ -623,7 +631,7 @@ public class EditorManager : MonoBehaviour
 	private int FindValue (string s, string search)
 	{
 		// Returns the value after the first '=' on the first line containing the key; 0 when no
-		// line matches. A non-number after '=' throws.
+		// line matches or the value is not a number.
 		using (StringReader reader = new StringReader(search)) {
 			string line = string.Empty;
 			do {
@@ -632,7 +640,9 @@ public class EditorManager : MonoBehaviour
 					// Contains is a substring test, so the key carries its '=' to avoid matching a
 					// longer key.
 					if (line.Contains (s)) {
-						return int.Parse (line.Split ("="[0])[1]);
+						int value;
+						int.TryParse (line.Split ("="[0])[1], out value);
+						return value;
 					}
 				}
 			} while(line != null);

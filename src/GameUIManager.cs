@@ -226,9 +226,10 @@ public class GameUIManager : MonoBehaviour
     GameObject grabbedObject;
 
     void GrabObject(Vector3 pos){
-        // A zero-direction ray hits only colliders that lie under the pointer.
+        // A zero-direction ray hits only colliders that lie under the pointer; only a body with a
+        // Rigidbody2D is grabbed.
         RaycastHit2D hit = Physics2D.Raycast(pos, Vector2.zero);
-        if(hit.collider != null){
+        if(hit.collider != null && hit.collider.GetComponent<Rigidbody2D>() != null){
             grabbedObject = hit.collider.gameObject;
             // Kinematic while held so gravity and collisions don't fight the per-frame position
             // set in MoveObject.
@@ -242,7 +243,8 @@ public class GameUIManager : MonoBehaviour
         }
     }
     void MoveObject(){
-        // The camera's z is carried into the position here.
-        grabbedObject.transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        // The object keeps its own z; only x and y follow the pointer.
+        Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        grabbedObject.transform.position = new Vector3(pos.x, pos.y, grabbedObject.transform.position.z);
     }
 }

@@ -161,9 +161,11 @@ public class LevelManager : MonoBehaviour {
 			while ((line = reader.ReadLine()) != null) {
 				if (line.Contains(s)) {
 					// Returns the integer after the first "=" on the first line containing the
-					// key; a line that contains the key but no "=" throws, and a non-numeric value
-					// makes int.Parse throw.
-					return int.Parse(line.Split("="[0])[1]);
+					// key, 0 for a non-numeric value; a line that contains the key but no "="
+					// throws.
+					int value;
+					int.TryParse(line.Split("="[0])[1], out value);
+					return value;
 				}
 			}
 		}

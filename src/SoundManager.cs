@@ -170,9 +170,9 @@ public class SoundManager : MonoBehaviour {
 		if (oneshot) {
 			if (delay > 0) {
 				sound.PlayDelayed(delay);
-				// Storing the start as Time.time - delay makes isPlayingSound measure clip length
-				// from the call time, so the delay is counted too.
-				timePlaying[name] = Time.time - delay;
+				// Storing the start as Time.time + delay makes isPlayingSound measure clip length
+				// from when the clip actually starts, after the delay.
+				timePlaying[name] = Time.time + delay;
 			} else {
 				sound.PlayOneShot(sound.clip, volume);
 				timePlaying[name] = Time.time;
@@ -181,6 +181,7 @@ public class SoundManager : MonoBehaviour {
 			if (!isPlayingSound(name)) {
 				sound.loop = loop;
 				sound.PlayDelayed(delay);
+				timePlaying[name] = Time.time + delay;
 			}
 		}
 
@@ -239,14 +240,14 @@ public class SoundManager : MonoBehaviour {
 		}
 
 		currentMusic = name;
+		PlaySound(currentMusic, false);
 		if (!dontFadeIn) {
-			PlaySound(currentMusic, false);
 			while (getVolume(currentMusic) < MusicVolume) {
 				changeVolume(currentMusic, getVolume(currentMusic) + fadeSpeed);
 				yield return null;
 			}
-			changeVolume(currentMusic, MusicVolume);
 		}
+		changeVolume(currentMusic, MusicVolume);
 
 		isFading = false;
 	}
@@ -342,17 +343,16 @@ public class SoundManager : MonoBehaviour {
 
 	public static AudioSource PlayVoiceOver(string name, string gameID, float delay = 0, bool dontOverride = false, bool isChain = false) {
 		if (!isChain) {
-			// A direct call resets the chain guard, so dontOverride only blocks while a chain is
-			// running.
+			// A direct call resets the chain guard; the chain's own lines pass it.
 			isVoiceoverPlaying = false;
 		}
 		if (dontOverride) {
-			if (!isVoiceoverPlaying) {
+			if (!isVoiceoverPlaying || isChain) {
 				if (currentVoiceOver == null) {
 					StopVoiceOver(true);
 					currentVoiceOver = PlaySound("VoiceOver/"+gameID+"/"+name, true, false, delay);
 				} else {
-					if (!isPlayingVoiceover(name, gameID)) {
+					if (!isPlayingVoiceover(currentVoiceOver.name, currentVoiceOver.transform.parent.name)) {
 						StopVoiceOver(true);
 						currentVoiceOver = PlaySound("VoiceOver/"+gameID+"/"+name, true, false, delay);
 					}

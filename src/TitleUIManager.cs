@@ -18,6 +18,8 @@ public class TitleUIManager : MonoBehaviour
 
     public GameObject MoreAppsUI, NormalUI;
 
+    Coroutine volumeRoutine;
+
     void Start()
     {
         Cloud.Provider.Storage.Save();
@@ -114,8 +116,8 @@ public class TitleUIManager : MonoBehaviour
                 foreach (var go in MuteBtn) go.SetActive(false);
                 foreach (var go in UnmuteBtn) go.SetActive(true);
                 // Cancels a mute still waiting in SetVolume, so only the latest tap's delay runs.
-                StopAllCoroutines();
-                StartCoroutine(SetVolume(0));
+                if (volumeRoutine != null) StopCoroutine(volumeRoutine);
+                volumeRoutine = StartCoroutine(SetVolume(0));
                 break;
             case "UnmuteBtn":
                 SoundManager.PlaySound("Button-Click");
@@ -123,7 +125,7 @@ public class TitleUIManager : MonoBehaviour
                 foreach (var go in UnmuteBtn) go.SetActive(false);
                 // Stops a pending SetVolume(0), so an earlier mute tap cannot silence audio after
                 // unmuting.
-                StopAllCoroutines();
+                if (volumeRoutine != null) StopCoroutine(volumeRoutine);
                 AudioListener.volume = 1;
                 break;
         }

@@ -192,6 +192,16 @@ public class JobTests : JobBase {
 		Assert.True(Game.InputBlocked);
 		Assert.Equal("Paint Blob", Find("Tutorial").transform.Find("Title").GetComponent<tk2dTextMesh>().text);
 		Cards();
+
+		// A click grabs a body with a Rigidbody2D and moves only its x and y; one without is not grabbed.
+		GameObject body = Scenes.Make("Body", null, 0.2f, 20, 3), wall = Scenes.Make("Wall", null, 3, 20, 0);
+		body.AddComponent<Collider2D>();
+		body.AddComponent<Rigidbody2D>();
+		wall.AddComponent<Collider2D>();
+		Game.Click(Screen.width / 2f, Screen.height / 2f);
+		Assert.Equal(new Vector3(0, 20, 3), body.transform.position);
+		Game.Click(Screen.width / 2f + 3 * Scenes.PixelsPerUnit, Screen.height / 2f);
+		Assert.Equal(new Vector3(3, 20, 0), wall.transform.position);
 	}
 
 	[Fact]
@@ -226,6 +236,21 @@ public class JobTests : JobBase {
 
 	[Fact]
 	public void EditorPlacesColoursSetsSavesAndTests() {
+		// Grab Screens with no level files, or a screenshot flag left from an earlier run, ends the mode.
+		string data = Application.persistentDataPath;
+		Application.persistentDataPath = Path.Combine(data, "empty");
+		try {
+			Game.Open("Editor");
+			Game.Button("Grab Screens");
+		}
+		finally { Application.persistentDataPath = data; }
+		Assert.Equal("Editor", Application.loadedLevelName);
+		Assert.False(PlayerPrefsX.GetBool("Editor-Screenshots"));
+		PlayerPrefsX.SetBool("Editor-Screenshots", true);
+		EditorManager.ScreenshotFiles = null;
+		Game.Open("Editor");
+		Assert.False(PlayerPrefsX.GetBool("Editor-Screenshots"));
+
 		string file = Application.persistentDataPath + "/World9/level7.txt";
 		if (File.Exists(file)) File.Delete(file);
 		Game.Open("Editor");
@@ -259,6 +284,18 @@ public class JobTests : JobBase {
 		Game.Swipe(2, 4, "right");
 		Game.Wait(1);
 		Assert.Equal("Editor", Application.loadedLevelName);
+
+		// A level name and a par that are not numbers still list and load.
+		Game.Button("Template");
+		Game.Field(0, "9");
+		Game.Field(1, "abc");
+		Game.Field(2, "x");
+		Game.Button("CLOSE SETTINGS");
+		Game.Button("SAVE");
+		Game.Button("YES");
+		Game.Open("Editor");
+		Game.Button("levelabc.txt");
+		Assert.Contains("Editting Level 9-abc", Text("LevelText"));
 	}
 
 	[Fact]
@@ -267,6 +304,9 @@ public class JobTests : JobBase {
 		Assert.True(tap.isPlaying && SoundManager.isPlayingSound("Blop-Tap"));
 		Game.Wait(0.2f);
 		Assert.False(SoundManager.isPlayingSound("Blop-Tap"));
+		SoundManager.PlaySound("Blop-Tap", delay: 0.3f);
+		Game.Wait(0.35f);
+		Assert.True(SoundManager.isPlayingSound("Blop-Tap"));
 
 		SoundManager sm = SoundManager.Instance;
 		sm.PlayMusic("Game-Loop");
@@ -281,6 +321,10 @@ public class JobTests : JobBase {
 			Assert.False(SoundManager.soundObject.Find("Game-Loop").GetComponent<AudioSource>().isPlaying);
 			Assert.Equal(0.4f, SoundManager.getVolume("Game-Win"), 3);
 			Assert.True(SoundManager.soundObject.Find("Game-Win").GetComponent<AudioSource>().isPlaying);
+			sm.PlayMusic("Game-Loop", true);
+			Game.Wait(0.5f);
+			Assert.Equal(0.4f, SoundManager.getVolume("Game-Loop"), 3);
+			Assert.True(SoundManager.soundObject.Find("Game-Loop").GetComponent<AudioSource>().isPlaying);
 		}
 		finally {
 			sm.PlayMusic("Game-Loop");
@@ -291,11 +335,14 @@ public class JobTests : JobBase {
 		bool done = false;
 		SoundManager.OnVOFinishCallback = () => done = true;
 		try {
-			SoundManager.PlayVoiceOverChain(new[] { "Welcome", "Welcome" }, SoundManager.ID_SHARED);
-			Game.Wait(0.9f);
-			Assert.False(done);
-			Game.Wait(0.6f);
-			Assert.True(done);
+			foreach (bool dontOverride in new[] { false, true }) {
+				done = false;
+				SoundManager.PlayVoiceOverChain(new[] { "Welcome", "Welcome" }, SoundManager.ID_SHARED, 0, dontOverride);
+				Game.Wait(0.9f);
+				Assert.False(done);
+				Game.Wait(0.6f);
+				Assert.True(done);
+			}
 		}
 		finally { SoundManager.OnVOFinishCallback = null; }
 	}
@@ -401,15 +448,16 @@ public class JobTests : JobBase {
 			Assert.Equal(z2, m2.localRotation.eulerAngles.z, 1);
 		}
 
-		// Keeps its children's render bounds centred: a child moving 2 right shifts it 1 left, and it stays there.
+		// Keeps its children's render bounds centred, away from the origin too: a child moving 2
+		// right shifts it 1 left, and it stays there.
 		GameObject row = new GameObject("Row");
-		Scenes.Make("L", row.transform, -2).AddComponent<Renderer>();
-		Transform r = Scenes.Make("R", row.transform, 2).transform;
+		Scenes.Make("L", row.transform, 3).AddComponent<Renderer>();
+		Transform r = Scenes.Make("R", row.transform, 5).transform;
 		r.gameObject.AddComponent<Renderer>();
 		row.AddComponent<AlignRenderBounds>();
 		Game.Wait(0.05f);
 		Assert.Equal(0f, row.transform.localPosition.x, 3);
-		r.localPosition = new Vector3(4, 0, 0);
+		r.localPosition = new Vector3(7, 0, 0);
 		Host.Frame();
 		Assert.Equal(-1f, row.transform.localPosition.x, 3);
 		Host.Frame();

@@ -39,6 +39,7 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopAllCoroutines() => Host.StopCoroutines(this);
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
         public static void print(object message) => Debug.Log(message);
     }
 

@@ -391,7 +391,7 @@ public class LevelManager : MonoBehaviour {
 			subObj1 = Instantiate(Grid) as GameObject;
 			subObj1.name = "Grid";
 			subObj1.transform.parent = transform.Find("Container");
-			subObj1.transform.localPosition = new Vector3((float)data.x, 0f, (float)data.y);
+			subObj1.transform.localPosition = new Vector3(data.x, 0f, data.y);
 			// Centres the board on the container: for width 5, x 0..4 shifts by -2, giving -2..2.
 			subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 			subObj1.isStatic = true;
@@ -404,7 +404,7 @@ public class LevelManager : MonoBehaviour {
 			subObj1 = Instantiate(Grid) as GameObject;
 			subObj1.name = "Wall";
 			subObj1.transform.parent = transform.Find("Container");
-			subObj1.transform.localPosition = new Vector3((float)data.x, 1f, (float)data.y);
+			subObj1.transform.localPosition = new Vector3(data.x, 1f, data.y);
 			subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 			subObj1.isStatic = true;
 		}
@@ -420,7 +420,7 @@ public class LevelManager : MonoBehaviour {
 				mainObj = Instantiate(this.Painter) as GameObject;
 				mainObj.name = "Painter";
 				mainObj.transform.parent = transform.Find("Level");
-				mainObj.transform.localPosition = new Vector3((float)data.x, painterHeight, (float)data.y);
+				mainObj.transform.localPosition = new Vector3(data.x, painterHeight, data.y);
 				mainObj.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				mainObj.GetComponent<Painter>().Setup(data.x, data.y, data.optionsLayer);
 				Painters.Add(mainObj.GetComponent<Painter>());
@@ -432,14 +432,14 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Grid) as GameObject;
 				subObj1.name = "Wall";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, painterHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, painterHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 			break;
 			case 3:		// Exit
 				subObj1 = Instantiate(Exit) as GameObject;
 				subObj1.name = "Exit";
 				subObj1.transform.parent = transform.Find("Container");
-				subObj1.transform.localPosition = new Vector3((float)data.x, exitHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, exitHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Renderer>().material.color = FindColor(data.optionsLayer);
 				subObj1.transform.Find("Paint Particle").GetComponent<Renderer>().material.color = subObj1.GetComponent<Renderer>().material.color;
@@ -463,7 +463,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(BlockerDown) as GameObject;
 				subObj1.name = "BlockerDown";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, painterHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, painterHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Blocker>().Setup(data.x, data.y, false, true, 0, true);
 				if (TutorialManager.instance != null) {
@@ -474,7 +474,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Raiser) as GameObject;
 				subObj1.name = "Raiser";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, painterHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, painterHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Blocker>().Setup(data.x, data.y, true, true, 0, true);
 				if (TutorialManager.instance != null) {
@@ -485,7 +485,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Seesaw) as GameObject;
 				subObj1.name = "Seesaw-A";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, painterHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, painterHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Blocker>().Setup(data.x, data.y, true, true, data.optionsLayer, true);
 				if (TutorialManager.instance != null) {
@@ -496,7 +496,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Seesaw) as GameObject;
 				subObj1.name = "Seesaw-B";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, blockerHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, blockerHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Blocker>().Setup(data.x, data.y, true, true, data.optionsLayer, false);
 			break;
@@ -504,7 +504,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Tarpit) as GameObject;
 				subObj1.name = "Tarpit";
 				subObj1.transform.parent = transform.Find("Container");
-				subObj1.transform.localPosition = new Vector3((float)data.x, tarpitHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, tarpitHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Renderer>().material.color = new Color(0.4f,0.4f,0.4f,1f);
 				subObj1.transform.Find("Paint Particle").GetComponent<Renderer>().material.color = subObj1.GetComponent<Renderer>().material.color;
@@ -516,7 +516,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Teleporter) as GameObject;
 				subObj1.name = "Teleporter";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, teleporterHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, teleporterHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				if (TutorialManager.instance != null) {
 					TutorialManager.instance.AddTutorial("Teleporter Tutorial 1", subObj1);
@@ -526,7 +526,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(BlockerUp) as GameObject;
 				subObj1.name = "BlockerUp";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, blockerHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, blockerHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Blocker>().Setup(data.x, data.y, true, false, 0, false);
 				if (TutorialManager.instance != null) {
@@ -537,7 +537,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(Rebound) as GameObject;
 				subObj1.name = "Rebound";
 				subObj1.transform.parent = transform.Find("Level");
-				subObj1.transform.localPosition = new Vector3((float)data.x, reboundHeight, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, reboundHeight, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<Rebound>().Setup(data.optionsLayer);
 				if (TutorialManager.instance != null) {
@@ -548,7 +548,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(PaintGrate) as GameObject;
 				subObj1.name = "PaintGrate";
 				subObj1.transform.parent = transform.Find("Container");
-				subObj1.transform.localPosition = new Vector3((float)data.x, 0f, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, 0f, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.transform.Find("Paint").GetComponent<Renderer>().material.color = FindColor(data.optionsLayer);
 				subObj1.transform.Find("Paint Particle").GetComponent<Renderer>().material.color = FindColor(data.optionsLayer);
@@ -561,7 +561,7 @@ public class LevelManager : MonoBehaviour {
 				subObj1 = Instantiate(OneWay) as GameObject;
 				subObj1.name = "OneWay";
 				subObj1.transform.parent = transform.Find("Container");
-				subObj1.transform.localPosition = new Vector3((float)data.x, 0f, (float)data.y);
+				subObj1.transform.localPosition = new Vector3(data.x, 0f, data.y);
 				subObj1.transform.localPosition += (Vector3.left*((mapWidth-1)*0.5f))+(Vector3.back*((mapHeight-1)*0.5f));
 				subObj1.GetComponent<OneWay>().Setup(data.optionsLayer);
 				if (TutorialManager.instance != null) {

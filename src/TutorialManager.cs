@@ -70,7 +70,7 @@ public class TutorialManager : MonoBehaviour {
         ViewableTutorials = new List<string> ();
 
         //Load Tutorial Manifest
-        TextAsset TutorialFiles = (TextAsset)Resources.Load<TextAsset>("Tutorials/TutorialManifest");
+        TextAsset TutorialFiles = Resources.Load<TextAsset>("Tutorials/TutorialManifest");
         JSONNode DATA = JSON.Parse(TutorialFiles.text);
 
         // Manifest order decides queue order; only ids registered for this level are used.
@@ -102,7 +102,7 @@ public class TutorialManager : MonoBehaviour {
     /// </summary>
     JSONNode FindTutorialData(string id) {
 
-        TextAsset TutorialFiles = (TextAsset)Resources.Load<TextAsset>("Tutorials/TutorialManifest");
+        TextAsset TutorialFiles = Resources.Load<TextAsset>("Tutorials/TutorialManifest");
         JSONNode DATA = JSON.Parse(TutorialFiles.text);
 
         foreach (JSONNode node in DATA["Tutorials"].AsArray) {
@@ -206,7 +206,7 @@ public class TutorialManager : MonoBehaviour {
 
         //Bounding for the safe area
         float ratio = (float)UICamera.GetComponent<tk2dCamera> ().nativeResolutionHeight / (float)UICamera.GetComponent<tk2dCamera> ().nativeResolutionWidth;
-        float unitMult = (float)UICamera.GetComponent<tk2dCamera> ().TargetResolution.y / (float)UICamera.GetComponent<tk2dCamera> ().TargetResolution.x;
+        float unitMult = UICamera.GetComponent<tk2dCamera> ().TargetResolution.y / UICamera.GetComponent<tk2dCamera> ().TargetResolution.x;
         // Scales the card offset by how the target resolution's aspect differs from the native
         // one.
         float resRatio = unitMult / ratio;

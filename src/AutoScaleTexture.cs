@@ -19,9 +19,9 @@ public class AutoScaleTexture : MonoBehaviour {
 	public void ScaleTexture(float oW, float oH) {
 		tk2dSprite sprite = gameObject.GetComponent<tk2dSprite>();
 
-		float xx = oW / sprite.GetBounds().size.x;
-		float yy = oH / sprite.GetBounds().size.y;
+		float scaleX = oW / sprite.GetBounds().size.x;
+		float scaleY = oH / sprite.GetBounds().size.y;
 
-		sprite.scale = new Vector3(xx,yy,1);
+		sprite.scale = new Vector3(scaleX,scaleY,1);
 	}
 }

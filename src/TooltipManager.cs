@@ -106,11 +106,11 @@ public class TooltipManager : MonoBehaviour {
 		{
 			tk2dTextMesh text = t.GetComponent<tk2dTextMesh>();
 
-			float xx = t.localPosition.x + text.GetEstimatedMeshBoundsForString(text.text).size.x;
+			float rightEdge = t.localPosition.x + text.GetEstimatedMeshBoundsForString(text.text).size.x;
 
-			if (xx > largestX)
+			if (rightEdge > largestX)
 			{
-				largestX = xx;
+				largestX = rightEdge;
 			}
 		}
 
@@ -126,11 +126,11 @@ public class TooltipManager : MonoBehaviour {
 			
 			t.localPosition += Vector3.left * Time.deltaTime * scrollSpeed;
 
-			float xx = t.localPosition.x + text.GetEstimatedMeshBoundsForString(text.text).size.x;
+			float rightEdge = t.localPosition.x + text.GetEstimatedMeshBoundsForString(text.text).size.x;
 			
 			// A hint is removed only once its right edge passes Boundary, so it leaves the screen
 			// fully before it is destroyed.
-			if (xx < Boundary.localPosition.x)
+			if (rightEdge < Boundary.localPosition.x)
 			{
 				Destroy(t.gameObject);
 				Tooltips.RemoveAt(i);

@@ -29,8 +29,8 @@ public class TutorialManager : MonoBehaviour {
     /// null check.
     /// </summary>
     public Dictionary<string, GameObject> AvailableTutorials;
-    private Tweener specialTween;
-    private Tweener specialTween2;
+    private Tweener movesTextTween;
+    private Tweener movesTrophyTween;
 
     private static TutorialManager _instance = null;
     public static TutorialManager instance
@@ -174,10 +174,10 @@ public class TutorialManager : MonoBehaviour {
 
         // Resets the moves text and trophy to grey, also stopping the endless pulse that Basic
         // Tutorial 3 starts.
-        specialTween.Kill ();
-        specialTween = DOTween.To (() => LevelManager.instance.MovesText.color, x => LevelManager.instance.MovesText.color = x, col, 1).SetEase (Ease.OutCubic);
-        specialTween2.Kill ();
-        specialTween2 = DOTween.To (() => LevelManager.instance.MovesTrophy.color, x => LevelManager.instance.MovesTrophy.color = x, col, 1).SetEase (Ease.OutCubic);
+        movesTextTween.Kill ();
+        movesTextTween = DOTween.To (() => LevelManager.instance.MovesText.color, x => LevelManager.instance.MovesText.color = x, col, 1).SetEase (Ease.OutCubic);
+        movesTrophyTween.Kill ();
+        movesTrophyTween = DOTween.To (() => LevelManager.instance.MovesTrophy.color, x => LevelManager.instance.MovesTrophy.color = x, col, 1).SetEase (Ease.OutCubic);
 
         if (TutorialQueue.Count <= 0) {
             ShowHints ();
@@ -284,10 +284,10 @@ public class TutorialManager : MonoBehaviour {
 
         // Leaves the moves counter pulsing to white for as long as this card is up.
         if (k == "Basic Tutorial 3") {
-            specialTween.Kill ();
-            specialTween = DOTween.To (() => LevelManager.instance.MovesText.color, x => LevelManager.instance.MovesText.color = x, Color.white, 1).SetEase (Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
-            specialTween2.Kill ();
-            specialTween2 = DOTween.To (() => LevelManager.instance.MovesTrophy.color, x => LevelManager.instance.MovesTrophy.color = x, Color.white, 1).SetEase (Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
+            movesTextTween.Kill ();
+            movesTextTween = DOTween.To (() => LevelManager.instance.MovesText.color, x => LevelManager.instance.MovesText.color = x, Color.white, 1).SetEase (Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
+            movesTrophyTween.Kill ();
+            movesTrophyTween = DOTween.To (() => LevelManager.instance.MovesTrophy.color, x => LevelManager.instance.MovesTrophy.color = x, Color.white, 1).SetEase (Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
         }
     }
 }

@@ -181,9 +181,6 @@ public class Painter : MonoBehaviour {
                 return;
             }
 
-            // Same value as distance just above.
-            float distanceP = Vector2.Distance(StartPos, Input.mousePosition);
-
             Vector2 d = StartPos - new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             d.Normalize();
             d = new Vector2(Mathf.Round(d.x), Mathf.Round(d.y));
@@ -232,14 +229,14 @@ public class Painter : MonoBehaviour {
                     // is checked against the Down neighbour.
                     if (!AdjacentBlocks.Contains("Down")) {
                         Sphere.localRotation = Quaternion.Lerp(Sphere.localRotation, Quaternion.Euler(Sphere.localRotation.eulerAngles.x, 180, Sphere.localRotation.eulerAngles.z), Time.deltaTime * 10);
-                        Rotator.localScale = new Vector3(1, 1, 1 + distanceP * s);
+                        Rotator.localScale = new Vector3(1, 1, 1 + distance * s);
                     } else {
                         ResetPainter();
                     }
                 } else {
                     if (!AdjacentBlocks.Contains("Up")) {
                         Sphere.localRotation = Quaternion.Lerp(Sphere.localRotation, Quaternion.Euler(Sphere.localRotation.eulerAngles.x, 0, Sphere.localRotation.eulerAngles.z), Time.deltaTime * 10);
-                        Rotator.localScale = new Vector3(1, 1, 1 + distanceP * s);
+                        Rotator.localScale = new Vector3(1, 1, 1 + distance * s);
                     } else {
                         ResetPainter();
                     }
@@ -248,14 +245,14 @@ public class Painter : MonoBehaviour {
                 if (d.x > 0) {
                     if (!AdjacentBlocks.Contains("Left")) {
                         Sphere.localRotation = Quaternion.Lerp(Sphere.localRotation, Quaternion.Euler(Sphere.localRotation.eulerAngles.x, -90, Sphere.localRotation.eulerAngles.z), Time.deltaTime * 10);
-                        Rotator.localScale = new Vector3(1 + distanceP * s, 1, 1);
+                        Rotator.localScale = new Vector3(1 + distance * s, 1, 1);
                     } else {
                         ResetPainter();
                     }
                 } else {
                     if (!AdjacentBlocks.Contains("Right")) {
                         Sphere.localRotation = Quaternion.Lerp(Sphere.localRotation, Quaternion.Euler(Sphere.localRotation.eulerAngles.x, 90, Sphere.localRotation.eulerAngles.z), Time.deltaTime * 10);
-                        Rotator.localScale = new Vector3(1 + distanceP * s, 1, 1);
+                        Rotator.localScale = new Vector3(1 + distance * s, 1, 1);
                     } else {
                         ResetPainter();
                     }
@@ -751,7 +748,7 @@ public class Painter : MonoBehaviour {
 
         LevelManager.instance.Painters.Remove(this);
         SaveManager.Pops.Value++;
-        GetComponent<Painter>().Explode(0.25f);
+        Explode(0.25f);
         LevelManager.instance.StartCoroutine(LevelManager.instance.LoseGame(true));
     }
 
